@@ -97,6 +97,7 @@ namespace Ixtelin.Synapse3.HueViewModel
                 OnPropertyChanged(nameof(SelectedGroup));
                 OnPropertyChanged(nameof(NotConnectedBulbsCount));
                 OnPropertyChanged(nameof(ConnectedBulbsCount));
+                OnPropertyChanged(nameof(BrightnessSliderEnabled));
             }
         }
 
@@ -154,69 +155,75 @@ namespace Ixtelin.Synapse3.HueViewModel
         public void SelectGroup(PhilipsHueStatus status)
         {
             // IsUICall stays false while this method runs, so changes made here can be told apart
-            // from ones the user made. It is set back to true at the end, but only if nothing in
+            // from ones the user made. It is set back to true at the end, even if something in
             // between throws.
             IsUICall = false;
-            // Fetches the bridge again when none is loaded, or after an IP timeout, or after
-            // streaming stopped. Otherwise the bridge already held is reused.
-            if (Bridge == null || status == PhilipsHueStatus.IpTimeOut || status == PhilipsHueStatus.StreamingStopped)
+            try
             {
-                Bridge = _philipsHueHttpClient?.GetBridge();
-            }
+                // Fetches the bridge again when none is loaded, or after an IP timeout, or after
+                // streaming stopped. Otherwise the bridge already held is reused.
+                if (Bridge == null || status == PhilipsHueStatus.IpTimeOut || status == PhilipsHueStatus.StreamingStopped)
+                {
+                    Bridge = _philipsHueHttpClient?.GetBridge();
+                }
 
-            // With no bridge or no groups, Groups and SelectedGroup are left as they were.
-            if (Bridge != null && Bridge.EntertainmentGroups.Count > 0)
+                // With no bridge or no groups, Groups and SelectedGroup are left as they were.
+                if (Bridge != null && Bridge.EntertainmentGroups.Count > 0)
+                {
+                    RzLogger.WriteLine("SelectGroup: Entertainment groups are:" + Bridge.EntertainmentGroups?.Count());
+                    // Groups is cleared and refilled in place, so bindings keep the same collection
+                    // instance.
+                    Groups.Clear();
+
+                    EntertainmentGroup group = null;
+                    foreach (var entertainmentGroup in Bridge.EntertainmentGroups)
+                    {
+                        Groups.Add(entertainmentGroup);
+                        // If more than one group matches the active ID, the last match wins.
+                        if (entertainmentGroup.ID.Equals(Bridge.ActiveEntertainmentGroupID))
+                        {
+                            group = entertainmentGroup;
+                        }
+                    }
+
+                    if (group != null)
+                    {
+                        // Assigns the field directly, so the setter's notifications do not fire here.
+                        // SelectedGroup and the bulb counts are announced once further down, after the
+                        // bridge has been told.
+                        _selectedGroup = group;
+                    }
+                    else
+                    {
+                        // Falls back to the first group when the bridge's active ID matches none.
+                        SelectedGroup = _groups.FirstOrDefault();
+                    }
+
+                    RzLogger.WriteLine("SelectGroup: " + SelectedGroup);
+                    if (status == PhilipsHueStatus.Connected 
+                        || status == PhilipsHueStatus.StreamingStopped)
+                    {
+                        var selectedGroup = _selectedGroup;
+                        if (selectedGroup != null)
+                        {
+                           // Tells the bridge about the choice on a worker thread, and only when the
+                           // status is Connected or StreamingStopped. It sends the group chosen here,
+                           // taken before the task is queued.
+                           Task.Run(() =>
+                           {
+                               _philipsHueHttpClient?.SelectGroup(selectedGroup);
+                           });
+
+                        }
+                    }
+
+                    Dispatcher.CurrentDispatcher.Invoke(() => { OnPropertyChanged(nameof(SelectedGroup)); NotifyProperties(); });
+                }
+            }
+            finally
             {
-                RzLogger.WriteLine("SelectGroup: Entertainment groups are:" + Bridge.EntertainmentGroups?.Count());
-                // Groups is cleared and refilled in place, so bindings keep the same collection
-                // instance.
-                Groups.Clear();
-
-                EntertainmentGroup group = null;
-                foreach (var entertainmentGroup in Bridge.EntertainmentGroups)
-                {
-                    Groups.Add(entertainmentGroup);
-                    // If more than one group matches the active ID, the last match wins.
-                    if (entertainmentGroup.ID.Equals(Bridge.ActiveEntertainmentGroupID))
-                    {
-                        group = entertainmentGroup;
-                    }
-                }
-
-                if (group != null)
-                {
-                    // Assigns the field directly, so the setter's notifications do not fire here,
-                    // and the bulb counts are not refreshed at this point. The notification for
-                    // SelectedGroup is raised once further down, after the bridge has been told.
-                    _selectedGroup = group;
-                }
-                else
-                {
-                    // Falls back to the first group when the bridge's active ID matches none.
-                    SelectedGroup = _groups.FirstOrDefault();
-                }
-
-                RzLogger.WriteLine("SelectGroup: " + SelectedGroup);
-                if (status == PhilipsHueStatus.Connected 
-                    || status == PhilipsHueStatus.StreamingStopped)
-                {
-                    if (_selectedGroup != null)
-                    {
-                       // Tells the bridge about the choice on a worker thread, and only when the
-                       // status is Connected or StreamingStopped. It reads _selectedGroup when the
-                       // task runs, not when the task is queued.
-                       Task.Run(() =>
-                       {
-                           _philipsHueHttpClient?.SelectGroup(_selectedGroup);
-                       });
-
-                    }
-                }
-
-                Dispatcher.CurrentDispatcher.Invoke(() => { OnPropertyChanged(nameof(SelectedGroup)); });
+                IsUICall = true;
             }
-
-            IsUICall = true;
         }
 
         /// <summary>

@@ -36,6 +36,7 @@ namespace Tests
             Assert.Equal(1, viewModel.ConnectedBulbsCount);
             Assert.Equal(2, viewModel.NotConnectedBulbsCount);
             Assert.True(viewModel.BrightnessSliderEnabled);
+            Assert.All(Counts, name => Assert.Contains(name, announced));
 
             announced.Clear();
             viewModel.NotifyProperties();
@@ -61,9 +62,11 @@ namespace Tests
         public void SelectGroupSelectsActiveGroupOrTellsBridgeOfFirst()
         {
             var viewModel = Connect(8763, Json);
+            var announced = Record(viewModel);
             viewModel.SelectGroup(PhilipsHueStatus.Connected);
             Assert.Equal(new[] { "2", "3" }, viewModel.Groups.Select(g => g.ID));
             Assert.Equal("3", viewModel.SelectedGroup.ID);
+            Assert.All(Counts, name => Assert.Contains(name, announced));
 
             viewModel = Connect(8764, Json.Replace("'active':true", "'active':false"));
             viewModel.SelectGroup(PhilipsHueStatus.Connected);
@@ -75,6 +78,15 @@ namespace Tests
             }
 
             Assert.Equal("2", client.GetBridge().ActiveEntertainmentGroupID);
+        }
+
+        [Fact]
+        public void SelectGroupResetsIsUICallWhenHandlerThrows()
+        {
+            var viewModel = new HueViewModel();
+            viewModel.PropertyChanged += (sender, e) => throw new InvalidOperationException();
+            Assert.Throws<InvalidOperationException>(() => viewModel.SelectGroup(PhilipsHueStatus.Connected));
+            Assert.True(viewModel.IsUICall);
         }
 
         /// <summary>
