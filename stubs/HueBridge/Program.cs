@@ -37,7 +37,7 @@ namespace HueBridge
                     var context = listener.GetContext();
                     // api, user, groups or lights, group id
                     var path = context.Request.Url.AbsolutePath.Trim('/').Split('/');
-                    var reply = data[path[2]].ToString();
+                    string reply;
                     if (context.Request.HttpMethod == "PUT")
                     {
                         foreach (var group in ((JObject)data["groups"]).Properties())
@@ -49,6 +49,10 @@ namespace HueBridge
                         }
 
                         reply = $"[{{\"success\":{{\"/groups/{path[3]}/stream/active\":true}}}}]";
+                    }
+                    else
+                    {
+                        reply = data[path[2]].ToString();
                     }
 
                     context.Response.ContentType = "application/json";
