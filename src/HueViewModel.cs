@@ -135,7 +135,7 @@ namespace Ixtelin.Synapse3.HueViewModel
 
         #endregion
 
-        #region Methodeds
+        #region Methods
 
         /// <summary>
         /// Gets JSON from bridge object and intilaize hue bridge object
