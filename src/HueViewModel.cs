@@ -170,7 +170,7 @@ namespace Ixtelin.Synapse3.HueViewModel
                 // With no bridge or no groups, Groups and SelectedGroup are left as they were.
                 if (Bridge != null && Bridge.EntertainmentGroups.Count > 0)
                 {
-                    RzLogger.WriteLine("SelectGroup: Entertainment groups are:" + Bridge.EntertainmentGroups?.Count());
+                    RzLogger.WriteLine("SelectGroup: Entertainment groups are:" + Bridge.EntertainmentGroups.Count);
                     // Groups is cleared and refilled in place, so bindings keep the same collection
                     // instance.
                     Groups.Clear();
